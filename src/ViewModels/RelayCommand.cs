@@ -1,0 +1,31 @@
+/*
+ * Wraps a delegate as a WPF command that is always executable, so CanExecuteChanged is never
+ * raised and bound controls stay enabled.
+ */
+using System;
+using System.Windows.Input;
+
+namespace CotizadorApp.ViewModels
+{
+    public class RelayCommand : ICommand
+    {
+        private readonly Action<object> execute;
+
+        public RelayCommand(Action<object> execute)
+        {
+            this.execute = execute;
+        }
+
+        public event EventHandler CanExecuteChanged;
+
+        public bool CanExecute(object parameter)
+        {
+            return true;
+        }
+
+        public void Execute(object parameter)
+        {
+            execute(parameter);
+        }
+    }
+}
