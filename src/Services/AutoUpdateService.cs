@@ -1,6 +1,8 @@
 /*
- * Downloads the version descriptor as JSON and reads it into UpdateInfo with case-insensitive
- * property names. Any failure, whether network or parsing, returns null, and so does a JSON null.
+ * Downloads the version descriptor as JSON, from the address in the environment variable
+ * COTIZADOR_URL_VERSION when it is set, else from UrlVersion, and reads it into UpdateInfo with
+ * case-insensitive property names. Any failure, whether network or parsing, returns null, and so
+ * does a JSON null.
  */
 using CotizadorApp.Models;
 
@@ -24,7 +26,8 @@ namespace CotizadorApp.Services
 
                 var json =
                     await client.GetStringAsync(
-                        UrlVersion);
+                        Environment.GetEnvironmentVariable("COTIZADOR_URL_VERSION")
+                            ?? UrlVersion);
 
                 return JsonSerializer.Deserialize<UpdateInfo>(
                     json,

@@ -16,7 +16,7 @@ using System.Linq;
 
 namespace CotizadorApp.ViewModels
 {
-    public class MainViewModel : BaseViewModel
+    public partial class MainViewModel : BaseViewModel
     {
         public int TotalCotizaciones { get; set; }
         public int TotalConceptos { get; set; }
@@ -84,10 +84,6 @@ namespace CotizadorApp.ViewModels
 
         public RelayCommand DescargarActualizacionCommand { get; set; }
 
-        public ObservableCollection<Cotizacion>
-            UltimasCotizaciones
-        { get; set; } = new();
-
         public string FechaActual =>
             DateTime.Now.ToString(
                 "dddd dd MMMM yyyy");
@@ -97,6 +93,8 @@ namespace CotizadorApp.ViewModels
             DescargarActualizacionCommand =
                 new RelayCommand(
                     DescargarActualizacion);
+
+            CargarDatos();
 
             CargarDashboard();
 

@@ -10,7 +10,7 @@ using System.Linq;
 
 namespace CotizadorApp.ViewModels
 {
-    public class MainViewModel
+    public partial class MainViewModel
         : BaseViewModel
     {
         public ObservableCollection<Cotizacion>
@@ -19,10 +19,6 @@ namespace CotizadorApp.ViewModels
         public ObservableCollection<Cotizacion>
             UltimasCotizaciones
         { get; set; } = new();
-        public MainViewModel()
-        {
-            CargarDatos();
-        }
         private void CargarDatos()
         {
             using var db =

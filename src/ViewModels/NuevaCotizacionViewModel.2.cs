@@ -14,7 +14,7 @@ using System.Windows;
 
 namespace CotizadorApp.ViewModels
 {
-    public class NuevaCotizacionViewModel : BaseViewModel
+    public partial class NuevaCotizacionViewModel : BaseViewModel
     {
         /// <summary>
         /// Replaced wholesale by LimpiarFormulario, so views must bind through this property and
@@ -30,22 +30,6 @@ namespace CotizadorApp.ViewModels
         public RelayCommand EliminarConceptoCommand { get; set; }
         public RelayCommand GuardarCotizacionCommand { get; set; }
         public RelayCommand GenerarPdfCommand { get; set; }
-
-        public NuevaCotizacionViewModel()
-        {
-            Cotizacion = new Cotizacion
-            {
-                Folio = FolioService.GenerarFolio(),
-                Fecha = System.DateTime.Now
-            };
-
-            AgregarFilaConceptoCommand = new RelayCommand(AgregarFilaConcepto);
-            EliminarConceptoCommand = new RelayCommand(EliminarConcepto);
-            GuardarCotizacionCommand = new RelayCommand(GuardarCotizacion);
-            GenerarPdfCommand = new RelayCommand(GenerarPdf);
-
-            CargarCatalogo();
-        }
 
         private void CargarCatalogo()
         {
@@ -63,14 +47,18 @@ namespace CotizadorApp.ViewModels
 
         /// <summary>
         /// New rows start at quantity 1 and price 0, so validation rejects them until a positive
-        /// price is entered.
+        /// price is entered. They copy the ISR retention flag and rate from CotizadorGuard and
+        /// start in the IVA 16 % category.
         /// </summary>
-        private void AgregarFilaConcepto(object obj)
+        private void AgregarFilaConcepto(object? obj)
         {
             var nuevo = new Concepto
             {
                 Cantidad = 1,
-                PrecioUnitario = 0
+                PrecioUnitario = 0,
+                IsrRetenido = CotizadorGuard.IsrActivo,
+                PorcentajeIsr = CotizadorGuard.PorcentajeRetencionIsr,
+                IvaCategoria = "IVA 16 %"
             };
 
             // Any edit to a row copies the rows into the quote again, so bindings that read
@@ -95,17 +83,6 @@ namespace CotizadorApp.ViewModels
                 Conceptos.Remove(concepto);
                 RefrescarTotales();
             }
-        }
-
-        /// <summary>
-        /// Sets the quote's item list to a snapshot of the current rows and announces Cotizacion as
-        /// changed, which is how the form learns that its items changed.
-        /// </summary>
-        public void RefrescarTotales()
-        {
-            Cotizacion.Conceptos = Conceptos.ToList();
-
-            OnPropertyChanged(nameof(Cotizacion));
         }
 
         /// <summary>
@@ -259,7 +236,10 @@ namespace CotizadorApp.ViewModels
 
                         Descripcion = x.Descripcion,
                         Cantidad = x.Cantidad,
-                        PrecioUnitario = x.PrecioUnitario
+                        PrecioUnitario = x.PrecioUnitario,
+                        IvaCategoria = x.IvaCategoria,
+                        IsrRetenido = x.IsrRetenido,
+                        PorcentajeIsr = x.PorcentajeIsr
                     })
 
                 );
@@ -268,6 +248,8 @@ namespace CotizadorApp.ViewModels
             // throws, nothing is written to the database.
             Cotizacion.PdfPath =
                 PdfService.GenerarCotizacion(Cotizacion);
+
+            Cotizacion.Total = Total;
 
             // A fresh context is created only for this insert and is disposed when the method
             // ends.
@@ -305,7 +287,10 @@ namespace CotizadorApp.ViewModels
 
                         Descripcion = x.Descripcion,
                         Cantidad = x.Cantidad,
-                        PrecioUnitario = x.PrecioUnitario
+                        PrecioUnitario = x.PrecioUnitario,
+                        IvaCategoria = x.IvaCategoria,
+                        IsrRetenido = x.IsrRetenido,
+                        PorcentajeIsr = x.PorcentajeIsr
                     })
 
                 );
@@ -318,11 +303,11 @@ namespace CotizadorApp.ViewModels
 
         private void LimpiarFormulario()
         {
-            // A new quote with a fresh folio and time. The vehicle fields are set to empty strings
-            // and the ISR flag is cleared, while other fields keep the model's defaults.
+            // A new quote with the next consecutive folio and a fresh time. The vehicle fields are
+            // set to empty strings and the ISR flag is cleared, while other fields keep the
+            // model's defaults.
             Cotizacion = new Cotizacion
             {
-                Folio = FolioService.GenerarFolio(),
                 Fecha = System.DateTime.Now,
 
                 Modelo = "",
@@ -334,7 +319,11 @@ namespace CotizadorApp.ViewModels
                 RequiereISR = false
             };
 
+            GenerarSiguienteFolio();
+
             Conceptos.Clear();
+
+            RefrescarTotales();
 
             // Announced after the quote is replaced so the form rebinds to the new instance.
             OnPropertyChanged(nameof(Cotizacion));

@@ -16,38 +16,39 @@ using System.Windows;
 
 namespace CotizadorApp.ViewModels
 {
-    public class NuevaCotizacionViewModel
+    public partial class NuevaCotizacionViewModel
         : BaseViewModel
     {
         private decimal _subtotal;
         private decimal _iva;
         private decimal _total;
-        public ObservableCollection<Concepto>
-            Conceptos
-        { get; set; } = new();
-
         public NuevaCotizacionViewModel()
         {
-            // The folio is set before anything else, and the window starts with one blank line so
-            // there is always a row to type into.
+            Cotizacion = new Cotizacion
+            {
+                Fecha = System.DateTime.Now
+            };
+
+            // The quote gets its folio before anything else, and the window starts with one blank
+            // line so there is always a row to type into.
             GenerarSiguienteFolio();
 
-            Conceptos.Add(new Concepto
-            {
-                IsrRetenido =
-                    CotizadorGuard.IsrActivo,
-                PorcentajeIsr =
-                    CotizadorGuard
-                        .PorcentajeRetencionIsr
-            });
+            AgregarFilaConcepto(null);
 
             AgregarConceptoCommand =
                 new RelayCommand(
-                    AgregarConcepto);
+                    AgregarFilaConcepto);
 
             GuardarCommand =
                 new RelayCommand(
                     Guardar);
+
+            AgregarFilaConceptoCommand = new RelayCommand(AgregarFilaConcepto);
+            EliminarConceptoCommand = new RelayCommand(EliminarConcepto);
+            GuardarCotizacionCommand = new RelayCommand(GuardarCotizacion);
+            GenerarPdfCommand = new RelayCommand(GenerarPdf);
+
+            CargarCatalogo();
 
             RefrescarTotales();
         }
@@ -99,11 +100,13 @@ namespace CotizadorApp.ViewModels
             using var context =
                 new AppDbContext();
 
-            // Takes the highest Consecutivo among stored quotes; DefaultIfEmpty(0) makes an empty
-            // table give 0 instead of throwing, so the first folio is number 1.
+            // Takes the highest Consecutivo among stored quotes; DefaultIfEmpty(0) runs on the
+            // client, where an empty table gives 0 instead of throwing, so the first folio is
+            // number 1.
             int ultimoConsecutivo =
                 context.Cotizaciones
                     .Select(x => x.Consecutivo)
+                    .AsEnumerable()
                     .DefaultIfEmpty(0)
                     .Max();
 
@@ -114,26 +117,22 @@ namespace CotizadorApp.ViewModels
             // 99999 simply grow longer.
             Folio =
                 $"OM-{nuevoConsecutivo:D5}";
+
+            Cotizacion.Folio = Folio;
+            Cotizacion.Consecutivo = nuevoConsecutivo;
         }
 
-        private void AgregarConcepto(
-            object obj)
-        {
-            // New lines copy the ISR retention flag and rate from CotizadorGuard and start in the
-            // IVA 16 % category.
-            Conceptos.Add(
-                new Concepto
-                {
-                    IsrRetenido = CotizadorGuard.IsrActivo,
-                    PorcentajeIsr = CotizadorGuard.PorcentajeRetencionIsr,
-                    IvaCategoria = "IVA 16 %"
-                });
-
-            RefrescarTotales();
-        }
-
+        /// <summary>
+        /// Sums the lines into the totals, sets the quote's item list to a snapshot of the
+        /// current rows and announces Cotizacion as changed, which is how the form learns that
+        /// its items changed.
+        /// </summary>
         public void RefrescarTotales()
         {
+            Cotizacion.Conceptos = Conceptos.ToList();
+
+            OnPropertyChanged(nameof(Cotizacion));
+
             // Each total is the sum of the matching per-line value, so an empty list gives zeros.
             Subtotal =
                 Conceptos.Sum(
