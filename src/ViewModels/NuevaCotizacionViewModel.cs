@@ -1,8 +1,8 @@
 /*
  * Backs the new-quote window. It numbers the quote, holds the customer fields and an editable list
  * of line items, and keeps subtotal, tax and total as sums of those lines. On save it writes the
- * PDF, stores the quote and opens the file. The folio is computed once, from the highest stored
- * consecutive, when the window opens. The totals are stored values, so RefrescarTotales must run
+ * PDF, stores the quote and opens the file. The folio is computed from the highest stored
+ * consecutive when the window opens and again after each save. The totals are stored values, so RefrescarTotales must run
  * whenever a line changes; the view and the add command call it.
  */
 using CotizadorApp.Models;
