@@ -44,9 +44,12 @@ namespace CotizadorApp.Tests
                     new CatalogoConcepto { Clave = "CON-0002", Descripcion = "Frenos" });
             var vm = new ConceptosViewModel();
             vm.ConceptoSeleccionado = vm.Conceptos.First(x => x.Descripcion == "Afinación");
+            vm.EditarCommand.Execute(null);
 
             vm.EliminarCommand.Execute(null);
 
+            // The form no longer holds the deleted row, so the next save inserts a new item.
+            Assert.Equal(0, vm.Concepto.Id);
             Assert.Equal("Frenos", vm.Conceptos.Single().Descripcion);
             using var db = new AppDbContext();
             Assert.Equal("Frenos", db.CatalogoConceptos.Single().Descripcion);

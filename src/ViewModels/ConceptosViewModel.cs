@@ -134,6 +134,11 @@ namespace CotizadorApp.ViewModels
 
                 db.SaveChanges();
 
+                // A form still holding the deleted row starts a new item, so saving doesn't update
+                // a row that is gone.
+                if (Concepto.Id == ConceptoSeleccionado.Id)
+                    GenerarNuevaClave();
+
                 CargarConceptos();
             }
         }

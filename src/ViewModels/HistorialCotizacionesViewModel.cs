@@ -158,6 +158,19 @@ namespace CotizadorApp.ViewModels
                 cotizacion.PdfPath))
                 return;
 
+            // A stored path whose file was moved or deleted is reported instead of launched.
+            if (!File.Exists(
+                cotizacion.PdfPath))
+            {
+                MessageBox.Show(
+                    "No se encontró el PDF asociado a esta cotización.",
+                    "PDF no encontrado",
+                    MessageBoxButton.OK,
+                    MessageBoxImage.Warning);
+
+                return;
+            }
+
             // UseShellExecute lets Windows open the stored path with the user's default PDF
             // viewer.
             Process.Start(

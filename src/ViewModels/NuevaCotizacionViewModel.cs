@@ -252,6 +252,12 @@ namespace CotizadorApp.ViewModels
             {
                 var mensaje =
                     ex.ToString();
+
+                MessageBox.Show(
+                    mensaje,
+                    "Error",
+                    MessageBoxButton.OK,
+                    MessageBoxImage.Error);
             }
         }
     }
