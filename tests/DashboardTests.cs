@@ -33,7 +33,7 @@ namespace CotizadorApp.Tests
 
             var vm = new MainViewModel();
 
-            Assert.Equal(6, vm.WorkshopsTotal);
+            Assert.Equal(6, vm.CotizacionesTotal);
             Assert.Equal(2, vm.ConceptosTotal);
             Assert.Equal(5, vm.TotalPdfGenerados);
             Assert.Equal(3000m, vm.VentasTotal);

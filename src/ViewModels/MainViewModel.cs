@@ -56,8 +56,7 @@ namespace CotizadorApp.ViewModels
                     .FirstOrDefault()?.Key
                     ?? "Sin datos";
 
-            // WorkshopsTotal holds the number of quotes.
-            WorkshopsTotal = totalHechos;
+            CotizacionesTotal = totalHechos;
             ConceptosTotal =
                 db.CatalogoConceptos.Count();
 
@@ -85,16 +84,16 @@ namespace CotizadorApp.ViewModels
             }
         }
 
-        public int WorkshopsTotal
+        public int CotizacionesTotal
         {
-            get => _workshopsTotal;
+            get => _cotizacionesTotal;
 
             set
             {
-                _workshopsTotal = value;
+                _cotizacionesTotal = value;
                 OnPropertyChanged(
                     nameof(
-                        WorkshopsTotal));
+                        CotizacionesTotal));
             }
         }
 
@@ -149,7 +148,7 @@ namespace CotizadorApp.ViewModels
                         ClienteMasFrecuente));
             }
         }
-        private int _workshopsTotal;
+        private int _cotizacionesTotal;
 
         private int _conceptosTotal;
 
