@@ -24,8 +24,7 @@ namespace CotizadorApp.ViewModels
         public decimal TotalVendido { get; set; }
 
         /// <summary>
-        /// Hard-coded installed version. The update check compares against the same literal and
-        /// reassigns it, so all three places must change together.
+        /// Hard-coded installed version; the update check compares against it.
         /// </summary>
         public string VersionSistema => "2.1.2";
 
@@ -178,7 +177,7 @@ namespace CotizadorApp.ViewModels
                 // This is an exact string comparison: any reported version text other than the
                 // installed one sets the update flag, including one that only differs in
                 // formatting.
-                if (info.Version != "2.1.2")
+                if (info.Version != VersionSistema)
                 {
                     HayActualizacion = true;
                     VersionDisponible = info.Version;
@@ -191,7 +190,7 @@ namespace CotizadorApp.ViewModels
                 {
                     HayActualizacion = false;
 
-                    VersionDisponible = "2.1.2";
+                    VersionDisponible = VersionSistema;
 
                     EstadoActualizacion =
                         "Sistema actualizado";

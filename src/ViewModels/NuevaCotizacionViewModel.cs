@@ -2,8 +2,8 @@
  * Backs the new-quote window. It numbers the quote, holds the customer fields and an editable list
  * of line items, and keeps subtotal, tax and total as sums of those lines. On save it writes the
  * PDF, stores the quote and opens the file. The folio is computed from the highest stored
- * consecutive when the window opens and again after each save. The totals are stored values, so RefrescarTotales must run
- * whenever a line changes; the view and the add command call it.
+ * consecutive when the window opens and again after each save. The totals are stored values, so
+ * RefrescarTotales must run whenever a line changes; the view and the add command call it.
  */
 using CotizadorApp.Models;
 using CotizadorApp.Services;
@@ -250,11 +250,8 @@ namespace CotizadorApp.ViewModels
             }
             catch (Exception ex)
             {
-                var mensaje =
-                    ex.ToString();
-
                 MessageBox.Show(
-                    mensaje,
+                    ex.ToString(),
                     "Error",
                     MessageBoxButton.OK,
                     MessageBoxImage.Error);
